@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+using ComponentFactory.Krypton.Toolkit;
+
+namespace ValdeDor
+{
+  public class StateUpdatingPage : UpdaterWindowPage
+  {
+    #region Constructors
+    #region StateUpdatingPage() ------------------------------------------------
+    /**
+     *  Initializes a new instance of the StateUpdatingPage class.
+     */
+    public StateUpdatingPage(List<FileStateDescription> outdatedFiles)
+    {
+      InitializeComponent();
+      m_outdatedFiles = outdatedFiles;
+    }
+    #endregion
+    #endregion
+    #region Methods
+    #region Activate() ---------------------------------------------------------
+    protected override void Activate()
+    {
+      base.Activate();
+      HostWindow.CanBeClosed = false;
+      m_cancelButton.Enabled = false;
+      m_stateUpdater = new ModuleStateUpdater(m_outdatedFiles);
+      m_stateUpdater.ProgressChanged += HandleStateUpdatingProgressChange;
+      m_stateUpdater.Completed += HandleStateUpdatingResult;
+      m_stateUpdater.Start();
+    }
+    #endregion
+    #region Deactivate() -------------------------------------------------------
+    /**
+     *  Deactivates the page.
+     * 
+     *  @remarks
+     *    Finalizes usage of the page.
+     */
+    protected override void Deactivate()
+    {
+      base.Deactivate();
+      if (m_stateUpdater != null)
+      {
+        m_stateUpdater.Stop();
+        m_stateUpdater = null;
+      }
+    }
+    #endregion
+    #region Dispose() ----------------------------------------------------------
+    /**
+     *  Dispose any used resources.
+     * 
+     *  @param disposing
+     *    If true dispose the component's resources.
+     */
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && (components != null))
+      {
+        components.Dispose();
+      }
+      base.Dispose(disposing);
+    }
+    #endregion
+    #region HandleStateUpdatingProgressChange() --------------------------------
+    private void HandleStateUpdatingProgressChange(object sender,
+      ModuleStateUpdaterProgress progress)
+    {
+      if (InvokeRequired)
+      {
+        BeginInvoke(new EventHandler<ModuleStateUpdaterProgress>(
+          HandleStateUpdatingProgressChange), sender, progress);
+        return;
+      }
+      if (IsActive == true)
+      {
+        m_label.Text =
+          string.Format("Downloading {0}...", progress.FilePath);
+        m_progressBar.Visible = true;
+        m_progressBar.Value = progress.Percentage;
+      }
+    }
+    #endregion
+    #region HandleStateUpdatingResult() -------------------------------------
+    private void HandleStateUpdatingResult(
+      object sender, ModuleStateUpdaterResult result)
+    {
+      if (InvokeRequired)
+      {
+        BeginInvoke(new EventHandler<ModuleStateUpdaterResult>(
+          HandleStateUpdatingResult), sender, result);
+        return;
+      }
+      if (IsActive == true)
+      {
+        if (result.IsSuccessful == true)
+        {
+          HostWindow.ActivatePage(new FinalPage(
+            result.ScheduledFilesNumber));
+        }
+        else
+        {
+          // Something went wrong in the updating process, so
+          // displaying an error page...
+
+          ErrorPage errorPage = new ErrorPage(
+            string.Format("Couldn't update the module files!"));
+          HostWindow.ActivatePage(errorPage);
+        }
+      }
+    }
+    #endregion
+    #region InitializeComponent() ----------------------------------------------
+    private void InitializeComponent()
+    {
+      this.m_bodyPanel = new ComponentFactory.Krypton.Toolkit.KryptonPanel();
+      this.m_progressBar = new ProgressODoom.ProgressBarEx();
+      this.m_progressBackgroundPainter = new ProgressODoom.GradientBackgroundPainter();
+      this.m_progressBorderPainter = new ProgressODoom.PlainBorderPainter();
+      this.m_metalProgressPainter = new ProgressODoom.MetalProgressPainter();
+      this.m_label = new ComponentFactory.Krypton.Toolkit.KryptonWrapLabel();
+      this.m_upperBorderEdge = new ComponentFactory.Krypton.Toolkit.KryptonBorderEdge();
+      this.m_lowerBorderEdge = new ComponentFactory.Krypton.Toolkit.KryptonBorderEdge();
+      this.m_bottomPanel = new ComponentFactory.Krypton.Toolkit.KryptonPanel();
+      this.m_cancelButton = new ComponentFactory.Krypton.Toolkit.KryptonButton();
+      ((System.ComponentModel.ISupportInitialize)(this.m_bodyPanel)).BeginInit();
+      this.m_bodyPanel.SuspendLayout();
+      ((System.ComponentModel.ISupportInitialize)(this.m_bottomPanel)).BeginInit();
+      this.m_bottomPanel.SuspendLayout();
+      this.SuspendLayout();
+      // 
+      // m_bodyPanel
+      // 
+      this.m_bodyPanel.Controls.Add(this.m_progressBar);
+      this.m_bodyPanel.Controls.Add(this.m_label);
+      this.m_bodyPanel.Controls.Add(this.m_upperBorderEdge);
+      this.m_bodyPanel.Controls.Add(this.m_lowerBorderEdge);
+      this.m_bodyPanel.Controls.Add(this.m_bottomPanel);
+      this.m_bodyPanel.Dock = System.Windows.Forms.DockStyle.Fill;
+      this.m_bodyPanel.Location = new System.Drawing.Point(0, 0);
+      this.m_bodyPanel.Name = "m_bodyPanel";
+      this.m_bodyPanel.Size = new System.Drawing.Size(470, 161);
+      this.m_bodyPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(87)))), ((int)(((byte)(58)))), ((int)(((byte)(38)))));
+      this.m_bodyPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(((int)(((byte)(49)))), ((int)(((byte)(23)))), ((int)(((byte)(3)))));
+      this.m_bodyPanel.StateCommon.ColorStyle = ComponentFactory.Krypton.Toolkit.PaletteColorStyle.LinearVertical;
+      this.m_bodyPanel.TabIndex = 5;
+      // 
+      // m_progressBar
+      // 
+      this.m_progressBar.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+      this.m_progressBar.BackgroundPainter = this.m_progressBackgroundPainter;
+      this.m_progressBar.BorderPainter = this.m_progressBorderPainter;
+      this.m_progressBar.Location = new System.Drawing.Point(17, 38);
+      this.m_progressBar.MarqueePercentage = 25;
+      this.m_progressBar.MarqueeSpeed = 30;
+      this.m_progressBar.MarqueeStep = 1;
+      this.m_progressBar.Maximum = 100;
+      this.m_progressBar.Minimum = 0;
+      this.m_progressBar.Name = "m_progressBar";
+      this.m_progressBar.ProgressPadding = 0;
+      this.m_progressBar.ProgressPainter = this.m_metalProgressPainter;
+      this.m_progressBar.ProgressType = ProgressODoom.ProgressType.Normal;
+      this.m_progressBar.ShowPercentage = false;
+      this.m_progressBar.Size = new System.Drawing.Size(436, 35);
+      this.m_progressBar.TabIndex = 3;
+      this.m_progressBar.Value = 0;
+      this.m_progressBar.Visible = false;
+      // 
+      // m_progressBackgroundPainter
+      // 
+      this.m_progressBackgroundPainter.BottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(58)))), ((int)(((byte)(33)))), ((int)(((byte)(20)))));
+      this.m_progressBackgroundPainter.GlossPainter = null;
+      this.m_progressBackgroundPainter.TopColor = System.Drawing.Color.FromArgb(((int)(((byte)(58)))), ((int)(((byte)(33)))), ((int)(((byte)(20)))));
+      // 
+      // m_progressBorderPainter
+      // 
+      this.m_progressBorderPainter.Color = System.Drawing.Color.FromArgb(((int)(((byte)(26)))), ((int)(((byte)(15)))), ((int)(((byte)(8)))));
+      this.m_progressBorderPainter.RoundedCorners = false;
+      this.m_progressBorderPainter.Style = ProgressODoom.PlainBorderPainter.PlainBorderStyle.Default;
+      // 
+      // m_metalProgressPainter
+      // 
+      this.m_metalProgressPainter.Color = System.Drawing.Color.FromArgb(((int)(((byte)(196)))), ((int)(((byte)(116)))), ((int)(((byte)(0)))));
+      this.m_metalProgressPainter.GlossPainter = null;
+      this.m_metalProgressPainter.Highlight = System.Drawing.Color.FromArgb(((int)(((byte)(176)))), ((int)(((byte)(177)))), ((int)(((byte)(176)))));
+      this.m_metalProgressPainter.ProgressBorderPainter = null;
+      // 
+      // m_label
+      // 
+      this.m_label.AutoEllipsis = true;
+      this.m_label.AutoSize = false;
+      this.m_label.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+      this.m_label.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(184)))), ((int)(((byte)(148)))), ((int)(((byte)(109)))));
+      this.m_label.Location = new System.Drawing.Point(17, 17);
+      this.m_label.Margin = new System.Windows.Forms.Padding(8, 8, 8, 4);
+      this.m_label.Name = "m_label";
+      this.m_label.Size = new System.Drawing.Size(436, 18);
+      this.m_label.Text = "Connecting to the file storage...";
+      // 
+      // m_upperBorderEdge
+      // 
+      this.m_upperBorderEdge.Dock = System.Windows.Forms.DockStyle.Bottom;
+      this.m_upperBorderEdge.Location = new System.Drawing.Point(0, 108);
+      this.m_upperBorderEdge.Name = "m_upperBorderEdge";
+      this.m_upperBorderEdge.Size = new System.Drawing.Size(470, 1);
+      this.m_upperBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(26)))), ((int)(((byte)(15)))), ((int)(((byte)(8)))));
+      this.m_upperBorderEdge.Text = "kryptonBorderEdge2";
+      // 
+      // m_lowerBorderEdge
+      // 
+      this.m_lowerBorderEdge.Dock = System.Windows.Forms.DockStyle.Bottom;
+      this.m_lowerBorderEdge.Location = new System.Drawing.Point(0, 109);
+      this.m_lowerBorderEdge.Name = "m_lowerBorderEdge";
+      this.m_lowerBorderEdge.Size = new System.Drawing.Size(470, 1);
+      this.m_lowerBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(72)))), ((int)(((byte)(43)))), ((int)(((byte)(26)))));
+      this.m_lowerBorderEdge.Text = "kryptonBorderEdge1";
+      // 
+      // m_bottomPanel
+      // 
+      this.m_bottomPanel.Controls.Add(this.m_cancelButton);
+      this.m_bottomPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+      this.m_bottomPanel.Location = new System.Drawing.Point(0, 110);
+      this.m_bottomPanel.Name = "m_bottomPanel";
+      this.m_bottomPanel.Size = new System.Drawing.Size(470, 51);
+      this.m_bottomPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+      this.m_bottomPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(((int)(((byte)(192)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+      this.m_bottomPanel.StateCommon.ColorStyle = ComponentFactory.Krypton.Toolkit.PaletteColorStyle.LinearVertical;
+      this.m_bottomPanel.StateCommon.Image = global::ValdeDor.Properties.Resources.Background;
+      this.m_bottomPanel.StateCommon.ImageStyle = ComponentFactory.Krypton.Toolkit.PaletteImageStyle.CenterMiddle;
+      this.m_bottomPanel.TabIndex = 2;
+      // 
+      // m_cancelButton
+      // 
+      this.m_cancelButton.Enabled = false;
+      this.m_cancelButton.Location = new System.Drawing.Point(368, 13);
+      this.m_cancelButton.Name = "m_cancelButton";
+      this.m_cancelButton.Size = new System.Drawing.Size(90, 25);
+      this.m_cancelButton.TabIndex = 0;
+      this.m_cancelButton.Values.Text = "Cancel";
+      // 
+      // StateUpdatingPage
+      // 
+      this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+      this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+      this.Controls.Add(this.m_bodyPanel);
+      this.Name = "StateUpdatingPage";
+      ((System.ComponentModel.ISupportInitialize)(this.m_bodyPanel)).EndInit();
+      this.m_bodyPanel.ResumeLayout(false);
+      this.m_bodyPanel.PerformLayout();
+      ((System.ComponentModel.ISupportInitialize)(this.m_bottomPanel)).EndInit();
+      this.m_bottomPanel.ResumeLayout(false);
+      this.ResumeLayout(false);
+
+    }
+    #endregion
+    #endregion
+    #region Fields
+    #region Private
+    private IContainer components;
+    private KryptonPanel m_bodyPanel;
+    private KryptonPanel m_bottomPanel;
+    private KryptonButton m_cancelButton;
+    private KryptonWrapLabel m_label;
+    private KryptonBorderEdge m_lowerBorderEdge;
+    private ProgressODoom.MetalProgressPainter m_metalProgressPainter;
+    private List<FileStateDescription> m_outdatedFiles;
+    private ProgressODoom.GradientBackgroundPainter m_progressBackgroundPainter;
+    private ProgressODoom.ProgressBarEx m_progressBar;
+    private ProgressODoom.PlainBorderPainter m_progressBorderPainter;
+    private ModuleStateUpdater m_stateUpdater;
+    private KryptonBorderEdge m_upperBorderEdge;
+    #endregion
+    #endregion
+  }
+}
