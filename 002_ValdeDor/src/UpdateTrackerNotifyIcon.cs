@@ -34,6 +34,14 @@ namespace ValdeDor
             m_notifyIcon.Visible = true;
         }
 
+        /// <summary>
+        /// Takes the icon out of the tray.
+        /// </summary>
+        public void Dispose()
+        {
+            m_notifyIcon.Dispose();
+        }
+
         private void HandleBalloonTipClick(object sender, EventArgs arguments)
         {
             m_updateTrackerWindow.Show();
