@@ -27,7 +27,7 @@ namespace MbLauncher
 			try {
 				// Any failure, including a missing key, is swallowed so the game still starts.
 				var key = Registry.CurrentUser.OpenSubKey (@"Software\MountAndBladeWarbandKeys", true);
-				key.SetValue ("last_module_warband", "Fianna_Battle_Time", RegistryValueKind.String);
+				key.SetValue ("last_module_warband", "Gartefen_Battle_Time", RegistryValueKind.String);
 			} catch { }
 		}
 		public LauncherApplication () {}
@@ -40,7 +40,7 @@ namespace MbLauncher
 						Arguments = string.Format (
 							"-p \"..\\..\\..\\{0}\" -m \"{1}\"",
 							GameExecutableFile,
-							"Fianna_Battle_Time"
+							"Gartefen_Battle_Time"
 						)
 					}
 				};

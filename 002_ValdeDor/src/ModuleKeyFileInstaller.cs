@@ -9,7 +9,7 @@ namespace ValdeDor
     {
         public void Start()
         {
-            string keyFilePath = Path.Combine(UpdaterApplication.Instance.Root, "Gartefen_Battle_Time.key");
+            string keyFilePath = Path.Combine(UpdaterApplication.Instance.Root, Mercenaries.KeyFile);
 
             if (!File.Exists(keyFilePath))
                 return;
@@ -18,7 +18,7 @@ namespace ValdeDor
             if (String.IsNullOrEmpty(signature))
                 return;
 
-            string stringsFilePath = Path.Combine(UpdaterApplication.Instance.Root, "Modules\\Gartefen_Battle_Time\\strings.txt");
+            string stringsFilePath = Path.Combine(UpdaterApplication.Instance.Root, Mercenaries.ModuleStringsFile);
             string oldContent = ModuleIO.ModuleFileContent(stringsFilePath);
 
             if (String.IsNullOrEmpty(oldContent))

@@ -65,7 +65,7 @@ namespace ValdeDor
         public int ModuleVersion()
         {
             int version = 0;
-            string initPath = Path.Combine(UpdaterApplication.Instance.Root, "Modules\\Gartefen_Battle_Time\\module.ini");
+            string initPath = Path.Combine(UpdaterApplication.Instance.Root, Mercenaries.ModuleConfigFile);
             FileStream initFileStream = ModuleIO.OpenModuleFile(initPath);
             if (initFileStream != null)
             {

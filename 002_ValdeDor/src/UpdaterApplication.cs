@@ -38,7 +38,7 @@ namespace ValdeDor
 
         ModuleStateSummary summary = new ModuleStateSummary(state);
 
-        FileStream stateStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, "Fianna_Battle_Time-State.xml"));
+        FileStream stateStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, Mercenaries.ModuleStateDescriptionFilename));
         if (stateStream != null)
         {
           XmlSerializer stateSerializer = new XmlSerializer(typeof(ModuleStateDescription));
@@ -46,7 +46,7 @@ namespace ValdeDor
           stateStream.Close();
         }
 
-        FileStream summaryStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, "Fianna_Battle_Time-Summary.xml"));
+        FileStream summaryStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, Mercenaries.ModuleStateSummaryFilename));
         if (summaryStream != null)
         {
           XmlSerializer summarySerializer = new XmlSerializer(typeof(ModuleStateSummary));
@@ -154,11 +154,11 @@ namespace ValdeDor
     public void Run (string[] argv)
     {
       // The executable's folder must be current first so the relative hop resolves from it. For
-      // example, an updater in <game>\Modules\Fianna_Battle_Time\Bin makes <game> current, which
+      // example, an updater in <game>\Modules\Gartefen_Battle_Time\Bin makes <game> current, which
       // is what Root (".\") then refers to.
       Environment.CurrentDirectory = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
       Environment.CurrentDirectory = @"..\..\..\";
-      string moduleBinaryPath = Path.Combine(Root, @"Modules\Fianna_Battle_Time\Bin");
+      string moduleBinaryPath = Path.Combine(Root, Mercenaries.BinSubdirectory);
       string updaterBinaryPath = Path.GetDirectoryName(Application.ExecutablePath);
       // Any other layout would make every Root-relative path wrong, so nothing runs.
       if (!ModuleIO.PathsAreEqual(moduleBinaryPath, updaterBinaryPath))
@@ -226,7 +226,7 @@ namespace ValdeDor
     {
       try
       {
-        Process.Start(Path.Combine(Root, @".\Modules\Fianna_Battle_Time\Bin\MbLauncher.exe"), arguments);
+        Process.Start(Path.Combine(Root, Mercenaries.LauncherExecutableFile), arguments);
       }
       catch (Exception exception)
       {
