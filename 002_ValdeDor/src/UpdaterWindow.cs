@@ -28,7 +28,8 @@ namespace ValdeDor
     #region Class Methods
 
     /// <summary>
-    /// Takes the current page out and shows the given one, filling the window.
+    /// Takes the current page out and shows the given one, filling the window. The window takes
+    /// the page's size, which the page has scaled to its font.
     /// </summary>
     public void ActivatePage (UpdaterWindowPage page)
     {
@@ -39,6 +40,7 @@ namespace ValdeDor
       }
 
       m_page = page;
+      ClientSize = m_page.Size;
       m_page.Dock = DockStyle.Fill;
       Controls.Add(m_page);
       m_page.SetHostWindow(this);
