@@ -17,6 +17,9 @@ preload=LD_PRELOAD=$top/build/libMoveFileEx.so
 build() {
   dotnet build ValdeDor.slnx -nologo -v q
   gcc -shared -fPIC -O2 -o build/libMoveFileEx.so stubs/MoveFileEx/MoveFileEx.c
+  # Windows names a process after its executable, and the updater counts its instances by that
+  # name: a copy of mono named ValdeDor runs it so that it is found under that name here too.
+  cp -u "$(readlink -f "$(command -v mono)")" build/ValdeDor
 }
 
 # The stand-in game from stubs/ with the built updater, launcher and loader in the module's Bin.
@@ -50,7 +53,7 @@ store() {
 
 serve() {
   grep -q "ftp.modstore.example" /etc/hosts || { echo "Point the store's hosts at 127.0.0.1 in /etc/hosts: see README.md." >&2; exit 1; }
-  for pid in build/*.pid; do [ -f "$pid" ] && kill "$(cat "$pid")" 2>/dev/null; rm -f "$pid"; done
+  for pid in build/*.pid; do [ -f "$pid" ] && { kill "$(cat "$pid")" 2>/dev/null || true; }; rm -f "$pid"; done
   /usr/bin/python3 stubs/store/ftp_server.py "$top/store/ftp" >build/ftp.log 2>&1 & echo $! > build/ftp.pid
   (cd store/http && exec /usr/bin/python3 -m http.server --bind 127.0.0.1 80) >build/http.log 2>&1 & echo $! > build/http.pid
   for _ in $(seq 50); do
@@ -63,8 +66,8 @@ serve() {
 mkdir -p build
 case "${1:-}" in
   test) build; store; serve; env "$preload" xvfb-run -a dotnet test ValdeDor.slnx --no-build -nologo ;;
-  updater) build; [ -d build/game ] || layout build/game; install build/game; [ -d store ] || store; serve; shift
-    env "$preload" mono "build/game/Modules/$module/Bin/ValdeDor.exe" "$@" ;;
+  updater) build; [ -d build/game ] || layout build/game; install build/game; store; serve; shift
+    env "$preload" build/ValdeDor "build/game/Modules/$module/Bin/ValdeDor.exe" "$@" ;;
   launcher) build; [ -d build/game ] || layout build/game; install build/game; mono "build/game/Modules/$module/Bin/MbLauncher.exe" ;;
   layout) layout "$2" ;;
   store) store ;;
