@@ -51,9 +51,13 @@ store() {
   cp "store/ftp/$module-Summary.xml" store/http/battletime/
 }
 
+stop() {
+  for pid in build/*.pid; do [ -f "$pid" ] && { kill "$(cat "$pid")" 2>/dev/null || true; }; rm -f "$pid"; done
+}
+
 serve() {
   grep -q "ftp.modstore.example" /etc/hosts || { echo "Point the store's hosts at 127.0.0.1 in /etc/hosts: see README.md." >&2; exit 1; }
-  for pid in build/*.pid; do [ -f "$pid" ] && { kill "$(cat "$pid")" 2>/dev/null || true; }; rm -f "$pid"; done
+  stop
   /usr/bin/python3 stubs/store/ftp_server.py "$top/store/ftp" >build/ftp.log 2>&1 & echo $! > build/ftp.pid
   (cd store/http && exec /usr/bin/python3 -m http.server --bind 127.0.0.1 80) >build/http.log 2>&1 & echo $! > build/http.pid
   for _ in $(seq 50); do
@@ -65,7 +69,7 @@ serve() {
 
 mkdir -p build
 case "${1:-}" in
-  test) build; store; serve; env "$preload" xvfb-run -a dotnet test ValdeDor.slnx --no-build -nologo ;;
+  test) build; store; serve; trap stop EXIT; env "$preload" xvfb-run -a dotnet test ValdeDor.slnx --no-build -nologo ;;
   updater) build; [ -d build/game ] || layout build/game; install build/game; store; serve; shift
     env "$preload" build/ValdeDor "build/game/Modules/$module/Bin/ValdeDor.exe" "$@" ;;
   launcher) build; [ -d build/game ] || layout build/game; install build/game; mono "build/game/Modules/$module/Bin/MbLauncher.exe" ;;
