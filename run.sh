@@ -26,11 +26,11 @@ build() {
 layout() {
   rm -rf "$1"
   cp -r stubs/game "$1"
-  install "$1"
+  install_programs "$1"
 }
 
 # Puts the built binaries into the module's Bin of the game folder given.
-install() {
+install_programs() {
   mkdir -p "$1/Modules/$module/Bin"
   cp 002_ValdeDor/bin/Debug/net48/{ValdeDor.exe,ComponentFactory.Krypton.Toolkit.dll,ProgressODoom.dll} \
      001_MbLauncher/bin/Debug/net48/MbLauncher.exe stubs/WSELoader/bin/Debug/net48/WSELoader.exe \
@@ -70,9 +70,9 @@ serve() {
 mkdir -p build
 case "${1:-}" in
   test) build; store; serve; trap stop EXIT; env "$preload" xvfb-run -a dotnet test ValdeDor.slnx --no-build -nologo ;;
-  updater) build; [ -d build/game ] || layout build/game; install build/game; store; serve; shift
+  updater) build; [ -d build/game ] || layout build/game; install_programs build/game; store; serve; shift
     env "$preload" build/ValdeDor "build/game/Modules/$module/Bin/ValdeDor.exe" "$@" ;;
-  launcher) build; [ -d build/game ] || layout build/game; install build/game; mono "build/game/Modules/$module/Bin/MbLauncher.exe" ;;
+  launcher) build; [ -d build/game ] || layout build/game; install_programs build/game; mono "build/game/Modules/$module/Bin/MbLauncher.exe" ;;
   layout) layout "$2" ;;
   store) store ;;
   *) sed -n '2,10p' "$0"; exit 2 ;;
