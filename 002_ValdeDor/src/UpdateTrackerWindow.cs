@@ -78,17 +78,18 @@ namespace ValdeDor
         return;
       }
 
+      string updated = string.Format("{0} files in total size of {1} have been updated.", result.UpdatedFilesNumber, ModuleIO.ReadableFileSize(result.UpdatedFilesSize));
       if (!result.IsSuccessful)
       {
         m_notifyIcon.ShowError(NotificationCaption, "Couldn't update the module. Open the update tracker to see why.");
       }
       else if (result.ScheduledFilesNumber > 0)
       {
-        m_notifyIcon.ShowWarning(NotificationCaption, string.Format("{0} files in total size of {1} have been updated. {2} of them will be replaced after the system restart.", result.UpdatedFilesNumber, ModuleIO.ReadableFileSize(result.UpdatedFilesSize), result.ScheduledFilesNumber));
+        m_notifyIcon.ShowWarning(NotificationCaption, string.Format("{0} {1} of them will be replaced after the system restart.", updated, result.ScheduledFilesNumber));
       }
       else
       {
-        m_notifyIcon.ShowNotification(NotificationCaption, string.Format("{0} files in total size of {1} have been updated.", result.UpdatedFilesNumber, ModuleIO.ReadableFileSize(result.UpdatedFilesSize)));
+        m_notifyIcon.ShowNotification(NotificationCaption, updated);
       }
     }
 
