@@ -34,11 +34,13 @@ namespace ValdeDor
             lock (this)
             {
                 m_isStarted = true;
-
-                DoWork();
-
-                m_isStarted = false;
+                m_stopIsInitiated = false;
             }
+
+            DoWork();
+
+            lock (this)
+                m_isStarted = false;
         }
 
         public void Stop()

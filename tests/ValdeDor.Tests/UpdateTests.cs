@@ -75,6 +75,25 @@ namespace ValdeDor.Tests
             Assert.False(UpdateFile(@".\Modules\Gartefen_Battle_Time\not_in_the_store.txt"));
         }
 
+        [Fact]
+        public void Updater_StoppedOnce_UpdatesWhenStartedAgain()
+        {
+            Game.MakeStore();
+            Game game = new Game();
+            Directory.SetCurrentDirectory(game.Root);
+            ModuleStateUpdater updater = new ModuleStateUpdater(new[] { "module.ini", "new_troops.txt" }.Select(name => new FileStateDescription { Path = @".\/Modules/Gartefen_Battle_Time/" + name }).ToList());
+            updater.Start();
+            updater.Stop();
+            Assert.True(Game.WaitFor(() => !updater.IsStarted, 30));
+            bool updated = false;
+            updater.Completed += (sender, result) => updated = result.IsSuccessful;
+
+            updater.StartSynchronously();
+
+            Assert.True(updated);
+            Assert.True(File.Exists(game.ModuleFile("new_troops.txt")));
+        }
+
         [Theory]
         [InlineData("module_name = Test\r\n  Module_Version=  7 \r\n", 7)]
         [InlineData("module_version = 99999999999", 0)]
