@@ -21,6 +21,8 @@ namespace ValdeDor
                     updater.Completed += new EventHandler<ModuleStateUpdaterResult>(HandleStateUpdatingResult);
                     updater.StartSynchronously();
                 }
+                else
+                    m_result = new SilentUpdaterResult(true, 0, 0, 0);
             }
             else
                 m_result = new SilentUpdaterResult(false, 0, 0, 0);

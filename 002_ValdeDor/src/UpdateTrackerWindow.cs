@@ -60,7 +60,8 @@ namespace ValdeDor
       updater.Start();
       // module.ini may have been updated, so the next check reads the version anew
       m_checker.Reset();
-      return updater.HasComplete ? updater.Result : null;
+      // an update that found nothing outdated has updated nothing
+      return updater.HasComplete && (updater.Result.UpdatedFilesNumber > 0 || !updater.Result.IsSuccessful) ? updater.Result : null;
     }
 
     public void Exit ()

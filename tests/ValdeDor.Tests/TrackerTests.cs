@@ -20,6 +20,14 @@ namespace ValdeDor.Tests
             Assert.Equal(3, result.UpdatedFilesNumber);
             Assert.Equal(1, result.ScheduledFilesNumber);
             Assert.Contains("module_version = 2", File.ReadAllText(game.ModuleFile("module.ini")));
+
+            // after the restart's move nothing is outdated, and the silent update says so
+            File.Move(game.ModuleFile("Bin/MbServerLauncher.exe.sch"), game.ModuleFile("Bin/MbServerLauncher.exe"));
+            ModuleStateSilentUpdater upToDate = new ModuleStateSilentUpdater();
+            upToDate.Start();
+            Assert.True(upToDate.HasComplete && upToDate.Result.IsSuccessful);
+            Assert.Equal(0, upToDate.Result.UpdatedFilesNumber);
+
             File.Delete(game.ModuleFile("new_troops.txt"));
             Assert.Null(tracker.CheckAndUpdate());
             Assert.False(File.Exists(game.ModuleFile("new_troops.txt")));
