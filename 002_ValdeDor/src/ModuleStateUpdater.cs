@@ -76,14 +76,14 @@ namespace ValdeDor
                         {
                             outputStream.Close();
                         }
-                        if( outputFilePath != outdatedFile.Path ) // if had to download to the temp file
+                        if( downloaded && outputFilePath != outdatedFile.Path ) // if had to download to the temp file
                         {
                             if( ModuleIO.ScheduleFileMove( outputFilePath, outdatedFile.Path ) )
                             {
                                 schedFilesNum++;
                                 UpdaterApplication.Instance.Log.AddMessage( "The file has been scheduled for update." );
                             }
-                            else if( downloaded )
+                            else
                             {
                                 downloaded = false; // temp file update counts as overall update fail
                                 updatedCount--;
