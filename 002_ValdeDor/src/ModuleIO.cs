@@ -195,7 +195,9 @@ namespace ValdeDor
     {
       // Both sides are made absolute and compared case-insensitively, so the result depends on the
       // current directory that Root resolves against.
-      return (Path.GetFullPath(path).StartsWith(Path.GetFullPath(UpdaterApplication.Instance.Root), StringComparison.InvariantCultureIgnoreCase));
+      // The root ends with a separator, so a sibling folder that starts with its name isn't inside it.
+      string root = Path.GetFullPath(UpdaterApplication.Instance.Root).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+      return ((Path.GetFullPath(path) + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.InvariantCultureIgnoreCase));
     }
 
     public static bool PathIsValid (string path)
