@@ -61,7 +61,7 @@ namespace ValdeDor
         }
 
 
-        public List<FileStateDescription> OutatedFiles
+        public List<FileStateDescription> OutdatedFiles
         {
             get { return m_outdatedFiles; }
         }

@@ -10,14 +10,14 @@ namespace ValdeDor
         {
             if (result.IsSuccessful)
             {
-                if (result.OutatedFiles.Count > 0)
+                if (result.OutdatedFiles.Count > 0)
                 {
-                    m_outdatedFilesNumber = result.OutatedFiles.Count;
+                    m_outdatedFilesNumber = result.OutdatedFiles.Count;
                     m_outdatedFilesSize = 0;
-                    foreach (FileStateDescription file in result.OutatedFiles)
+                    foreach (FileStateDescription file in result.OutdatedFiles)
                         m_outdatedFilesSize += file.Size;
-                    UpdaterApplication.Instance.Log.AddMessage(String.Format("{0} files in total size of {1} are to be updated.", result.OutatedFiles.Count, ModuleIO.ReadableFileSize(m_outdatedFilesSize)));
-                    ModuleStateUpdater updater = new ModuleStateUpdater(result.OutatedFiles);
+                    UpdaterApplication.Instance.Log.AddMessage(String.Format("{0} files in total size of {1} are to be updated.", result.OutdatedFiles.Count, ModuleIO.ReadableFileSize(m_outdatedFilesSize)));
+                    ModuleStateUpdater updater = new ModuleStateUpdater(result.OutdatedFiles);
                     updater.Completed += new EventHandler<ModuleStateUpdaterResult>(HandleStateUpdatingResult);
                     updater.StartSynchronously();
                 }

@@ -109,13 +109,13 @@ namespace ValdeDor
       {
         if (result.IsSuccessful == true)
         {
-          if (result.OutatedFiles.Count > 0)
+          if (result.OutdatedFiles.Count > 0)
           {
             // The current state of the local files is outdated,
             // switching to the updating preface page...
              
             StateUpdatingPrefacePage prefacePage =
-              new StateUpdatingPrefacePage(result.OutatedFiles);
+              new StateUpdatingPrefacePage(result.OutdatedFiles);
             HostWindow.ActivatePage(prefacePage);
           }
           else

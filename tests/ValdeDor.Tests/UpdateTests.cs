@@ -60,7 +60,7 @@ namespace ValdeDor.Tests
             ModuleStateComparatorResult result = Compare(state);
 
             Assert.True(result.IsSuccessful);
-            Assert.Equal(new[] { "strings.txt", "module.ini", "WSELoader.exe" }.OrderBy(name => name), result.OutatedFiles.Select(file => Path.GetFileName(file.Path)).OrderBy(name => name));
+            Assert.Equal(new[] { "strings.txt", "module.ini", "WSELoader.exe" }.OrderBy(name => name), result.OutdatedFiles.Select(file => Path.GetFileName(file.Path)).OrderBy(name => name));
             Assert.False(Compare(new ModuleStateDescription()).IsSuccessful);
         }
 
