@@ -9,7 +9,7 @@ namespace ValdeDor
     {
         public void Start()
         {
-            string keyFilePath = Path.Combine(UpdaterApplication.Instance.Root, Mercenaries.KeyFile);
+            string keyFilePath = Path.Combine(UpdaterApplication.Instance.Root, ModuleConstants.KeyFile);
 
             if (!File.Exists(keyFilePath))
                 return;
@@ -18,7 +18,7 @@ namespace ValdeDor
             if (String.IsNullOrEmpty(signature))
                 return;
 
-            string stringsFilePath = Path.Combine(UpdaterApplication.Instance.Root, Mercenaries.ModuleStringsFile);
+            string stringsFilePath = Path.Combine(UpdaterApplication.Instance.Root, ModuleConstants.ModuleStringsFile);
             string oldContent = ModuleIO.ModuleFileContent(stringsFilePath);
 
             if (String.IsNullOrEmpty(oldContent))

@@ -65,7 +65,7 @@ namespace ValdeDor
         public int ModuleVersion()
         {
             int version = 0;
-            string initPath = Path.Combine(UpdaterApplication.Instance.Root, Mercenaries.ModuleConfigFile);
+            string initPath = Path.Combine(UpdaterApplication.Instance.Root, ModuleConstants.ModuleConfigFile);
             FileStream initFileStream = ModuleIO.OpenModuleFile(initPath);
             if (initFileStream != null)
             {

@@ -16,7 +16,7 @@ namespace ValdeDor
             {
                 WebClient webClient = new WebClient();
                 webClient.Credentials = new NetworkCredential( "Anonymous", "" );
-                summaryBytes = webClient.DownloadData( new Uri( Mercenaries.StateFilesBaseAddressHttp + Mercenaries.ModuleStateSummaryFilename ) );
+                summaryBytes = webClient.DownloadData( new Uri( ModuleConstants.StateFilesBaseAddressHttp + ModuleConstants.ModuleStateSummaryFilename ) );
             }
             catch
             {

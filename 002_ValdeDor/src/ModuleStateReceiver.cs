@@ -83,13 +83,13 @@ namespace ValdeDor
                 UpdaterApplication.Instance.Log.AddMessage("Receiving the state description...");
 
                 m_webClient = new WebClient();
-                m_webClient.Credentials = new NetworkCredential(Mercenaries.FileStorageUsername, Mercenaries.FileStoragePassword);
+                m_webClient.Credentials = new NetworkCredential(ModuleConstants.FileStorageUsername, ModuleConstants.FileStoragePassword);
                 m_webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(HandleDownloadProgressChange);
                 m_webClient.DownloadDataCompleted += new DownloadDataCompletedEventHandler(HandleDownloadDataCompletion);
 
                 try
                 {
-                    m_webClient.DownloadDataAsync(new Uri(Mercenaries.StateFilesBaseAddress + Mercenaries.ModuleStateDescriptionFilename));
+                    m_webClient.DownloadDataAsync(new Uri(ModuleConstants.StateFilesBaseAddress + ModuleConstants.ModuleStateDescriptionFilename));
                 }
                 catch (WebException exception)
                 {
@@ -105,12 +105,12 @@ namespace ValdeDor
                 UpdaterApplication.Instance.Log.AddMessage("Receiving the state description...");
 
                 m_webClient = new WebClient();
-                m_webClient.Credentials = new NetworkCredential(Mercenaries.FileStorageUsername, Mercenaries.FileStoragePassword);
+                m_webClient.Credentials = new NetworkCredential(ModuleConstants.FileStorageUsername, ModuleConstants.FileStoragePassword);
 
                 byte[] data = null;
                 try
                 {
-                    data = m_webClient.DownloadData(new Uri(Mercenaries.StateFilesBaseAddress + Mercenaries.ModuleStateDescriptionFilename));
+                    data = m_webClient.DownloadData(new Uri(ModuleConstants.StateFilesBaseAddress + ModuleConstants.ModuleStateDescriptionFilename));
                 }
                 catch
                 {

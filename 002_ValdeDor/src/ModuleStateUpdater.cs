@@ -36,13 +36,13 @@ namespace ValdeDor
                     break;
                 }
                 bool downloaded = false;
-                Uri fileUri = new Uri( new Uri( Mercenaries.UpdateBaseAddress ), outdatedFile.Path );
+                Uri fileUri = new Uri( new Uri( ModuleConstants.UpdateBaseAddress ), outdatedFile.Path );
                 Stream dataStream = null;
                 WebResponse response = null;
                 try
                 {
                     FtpWebRequest request = WebRequest.Create( fileUri ) as FtpWebRequest;
-                    request.Credentials = new NetworkCredential( Mercenaries.FileStorageUsername, Mercenaries.FileStoragePassword );
+                    request.Credentials = new NetworkCredential( ModuleConstants.FileStorageUsername, ModuleConstants.FileStoragePassword );
                     response = request.GetResponse();
                     dataStream = response.GetResponseStream();
                 }

@@ -38,7 +38,7 @@ namespace ValdeDor
 
         ModuleStateSummary summary = new ModuleStateSummary(state);
 
-        FileStream stateStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, Mercenaries.ModuleStateDescriptionFilename));
+        FileStream stateStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, ModuleConstants.ModuleStateDescriptionFilename));
         if (stateStream != null)
         {
           XmlSerializer stateSerializer = new XmlSerializer(typeof(ModuleStateDescription));
@@ -46,7 +46,7 @@ namespace ValdeDor
           stateStream.Close();
         }
 
-        FileStream summaryStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, Mercenaries.ModuleStateSummaryFilename));
+        FileStream summaryStream = ModuleIO.CreateModuleFile(Path.Combine(targetDirectory, ModuleConstants.ModuleStateSummaryFilename));
         if (summaryStream != null)
         {
           XmlSerializer summarySerializer = new XmlSerializer(typeof(ModuleStateSummary));
@@ -158,7 +158,7 @@ namespace ValdeDor
       // is what Root (".\") then refers to.
       Environment.CurrentDirectory = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
       Environment.CurrentDirectory = @"..\..\..\";
-      string moduleBinaryPath = Path.Combine(Root, Mercenaries.BinSubdirectory);
+      string moduleBinaryPath = Path.Combine(Root, ModuleConstants.BinSubdirectory);
       string updaterBinaryPath = Path.GetDirectoryName(Application.ExecutablePath);
       // Any other layout would make every Root-relative path wrong, so nothing runs.
       if (!ModuleIO.PathsAreEqual(moduleBinaryPath, updaterBinaryPath))
@@ -226,7 +226,7 @@ namespace ValdeDor
     {
       try
       {
-        Process.Start(Path.Combine(Root, Mercenaries.LauncherExecutableFile), arguments);
+        Process.Start(Path.Combine(Root, ModuleConstants.LauncherExecutableFile), arguments);
       }
       catch (Exception exception)
       {

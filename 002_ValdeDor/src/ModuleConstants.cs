@@ -1,6 +1,6 @@
 namespace ValdeDor
 {
-    internal static class Mercenaries
+    internal static class ModuleConstants
     {
         public const string BinSubdirectory = @"Modules\Gartefen_Battle_Time\Bin";
         public const string FileStoragePassword = @"";
