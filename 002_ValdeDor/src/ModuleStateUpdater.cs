@@ -24,7 +24,7 @@ namespace ValdeDor
             int totalCount = m_outdatedFiles.Count;
             int updatedCount = 0;
             int schedFilesNum = 0;
-            byte[] buffer = new byte[ 65536 ];
+            byte[] buffer = new byte[ ModuleIO.FileBufferSize ];
             foreach( FileStateDescription outdatedFile in m_outdatedFiles )
             {
                 if( StopIsInitiated )
