@@ -110,7 +110,7 @@ namespace ValdeDor
           // displaying an error page...
 
           ErrorPage errorPage = new ErrorPage(
-            string.Format("Couldn't update the module files!"));
+            "Couldn't update the module files!");
           HostWindow.ActivatePage(errorPage);
         }
       }
