@@ -116,11 +116,11 @@ namespace ValdeDor
     protected bool InstanceIsUnique ()
     {
       // check the number of instances
-      string filePath = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location);
+      string processName = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location);
       int numberOfInstances = 0;
       try
       {
-        numberOfInstances = Process.GetProcessesByName(filePath).Length;
+        numberOfInstances = Process.GetProcessesByName(processName).Length;
       }
       catch (InvalidOperationException)
       {
