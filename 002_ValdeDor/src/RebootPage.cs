@@ -62,8 +62,8 @@ namespace ValdeDor
             this.m_bodyPanel.Location = new System.Drawing.Point(0, 0);
             this.m_bodyPanel.Name = "m_bodyPanel";
             this.m_bodyPanel.Size = new System.Drawing.Size(470, 161);
-            this.m_bodyPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(87)))), ((int)(((byte)(58)))), ((int)(((byte)(38)))));
-            this.m_bodyPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(((int)(((byte)(49)))), ((int)(((byte)(23)))), ((int)(((byte)(3)))));
+            this.m_bodyPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(87, 58, 38);
+            this.m_bodyPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(49, 23, 3);
             this.m_bodyPanel.StateCommon.ColorStyle = ComponentFactory.Krypton.Toolkit.PaletteColorStyle.Rounded;
             this.m_bodyPanel.TabIndex = 7;
             //
@@ -72,7 +72,7 @@ namespace ValdeDor
             this.m_label.AutoEllipsis = true;
             this.m_label.AutoSize = false;
             this.m_label.Font = new System.Drawing.Font("Tahoma", 9F);
-            this.m_label.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(184)))), ((int)(((byte)(148)))), ((int)(((byte)(109)))));
+            this.m_label.ForeColor = System.Drawing.Color.FromArgb(184, 148, 109);
             this.m_label.Location = new System.Drawing.Point(17, 17);
             this.m_label.Margin = new System.Windows.Forms.Padding(8, 8, 8, 4);
             this.m_label.Name = "m_label";
@@ -85,7 +85,7 @@ namespace ValdeDor
             this.m_upperBorderEdge.Location = new System.Drawing.Point(0, 108);
             this.m_upperBorderEdge.Name = "m_upperBorderEdge";
             this.m_upperBorderEdge.Size = new System.Drawing.Size(470, 1);
-            this.m_upperBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(26)))), ((int)(((byte)(15)))), ((int)(((byte)(8)))));
+            this.m_upperBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(26, 15, 8);
             this.m_upperBorderEdge.Text = "kryptonBorderEdge2";
             //
             // lowerBorderEdge
@@ -94,7 +94,7 @@ namespace ValdeDor
             this.m_lowerBorderEdge.Location = new System.Drawing.Point(0, 109);
             this.m_lowerBorderEdge.Name = "m_lowerBorderEdge";
             this.m_lowerBorderEdge.Size = new System.Drawing.Size(470, 1);
-            this.m_lowerBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(72)))), ((int)(((byte)(43)))), ((int)(((byte)(26)))));
+            this.m_lowerBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(72, 43, 26);
             this.m_lowerBorderEdge.Text = "kryptonBorderEdge1";
             //
             // bottomPanel
@@ -105,8 +105,8 @@ namespace ValdeDor
             this.m_bottomPanel.Location = new System.Drawing.Point(0, 110);
             this.m_bottomPanel.Name = "m_bottomPanel";
             this.m_bottomPanel.Size = new System.Drawing.Size(470, 51);
-            this.m_bottomPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
-            this.m_bottomPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(((int)(((byte)(192)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+            this.m_bottomPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(255, 255, 192);
+            this.m_bottomPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(192, 255, 192);
             this.m_bottomPanel.StateCommon.ColorStyle = ComponentFactory.Krypton.Toolkit.PaletteColorStyle.Rounded;
             this.m_bottomPanel.StateCommon.Image = global::ValdeDor.Properties.Resources.Background;
             this.m_bottomPanel.StateCommon.ImageStyle = ComponentFactory.Krypton.Toolkit.PaletteImageStyle.Tile;

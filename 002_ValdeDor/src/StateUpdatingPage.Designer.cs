@@ -146,14 +146,14 @@ namespace ValdeDor
       this.m_bodyPanel.Location = new System.Drawing.Point(0, 0);
       this.m_bodyPanel.Name = "m_bodyPanel";
       this.m_bodyPanel.Size = new System.Drawing.Size(470, 161);
-      this.m_bodyPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(87)))), ((int)(((byte)(58)))), ((int)(((byte)(38)))));
-      this.m_bodyPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(((int)(((byte)(49)))), ((int)(((byte)(23)))), ((int)(((byte)(3)))));
+      this.m_bodyPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(87, 58, 38);
+      this.m_bodyPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(49, 23, 3);
       this.m_bodyPanel.StateCommon.ColorStyle = ComponentFactory.Krypton.Toolkit.PaletteColorStyle.LinearVertical;
       this.m_bodyPanel.TabIndex = 5;
       // 
       // m_progressBar
       // 
-      this.m_progressBar.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+      this.m_progressBar.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
       this.m_progressBar.BackgroundPainter = this.m_progressBackgroundPainter;
       this.m_progressBar.BorderPainter = this.m_progressBorderPainter;
       this.m_progressBar.Location = new System.Drawing.Point(17, 38);
@@ -174,29 +174,29 @@ namespace ValdeDor
       // 
       // m_progressBackgroundPainter
       // 
-      this.m_progressBackgroundPainter.BottomColor = System.Drawing.Color.FromArgb(((int)(((byte)(58)))), ((int)(((byte)(33)))), ((int)(((byte)(20)))));
+      this.m_progressBackgroundPainter.BottomColor = System.Drawing.Color.FromArgb(58, 33, 20);
       this.m_progressBackgroundPainter.GlossPainter = null;
-      this.m_progressBackgroundPainter.TopColor = System.Drawing.Color.FromArgb(((int)(((byte)(58)))), ((int)(((byte)(33)))), ((int)(((byte)(20)))));
+      this.m_progressBackgroundPainter.TopColor = System.Drawing.Color.FromArgb(58, 33, 20);
       // 
       // m_progressBorderPainter
       // 
-      this.m_progressBorderPainter.Color = System.Drawing.Color.FromArgb(((int)(((byte)(26)))), ((int)(((byte)(15)))), ((int)(((byte)(8)))));
+      this.m_progressBorderPainter.Color = System.Drawing.Color.FromArgb(26, 15, 8);
       this.m_progressBorderPainter.RoundedCorners = false;
       this.m_progressBorderPainter.Style = ProgressODoom.PlainBorderPainter.PlainBorderStyle.Default;
       // 
       // m_metalProgressPainter
       // 
-      this.m_metalProgressPainter.Color = System.Drawing.Color.FromArgb(((int)(((byte)(196)))), ((int)(((byte)(116)))), ((int)(((byte)(0)))));
+      this.m_metalProgressPainter.Color = System.Drawing.Color.FromArgb(196, 116, 0);
       this.m_metalProgressPainter.GlossPainter = null;
-      this.m_metalProgressPainter.Highlight = System.Drawing.Color.FromArgb(((int)(((byte)(176)))), ((int)(((byte)(177)))), ((int)(((byte)(176)))));
+      this.m_metalProgressPainter.Highlight = System.Drawing.Color.FromArgb(176, 177, 176);
       this.m_metalProgressPainter.ProgressBorderPainter = null;
       // 
       // m_label
       // 
       this.m_label.AutoEllipsis = true;
       this.m_label.AutoSize = false;
-      this.m_label.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-      this.m_label.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(184)))), ((int)(((byte)(148)))), ((int)(((byte)(109)))));
+      this.m_label.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+      this.m_label.ForeColor = System.Drawing.Color.FromArgb(184, 148, 109);
       this.m_label.Location = new System.Drawing.Point(17, 17);
       this.m_label.Margin = new System.Windows.Forms.Padding(8, 8, 8, 4);
       this.m_label.Name = "m_label";
@@ -209,7 +209,7 @@ namespace ValdeDor
       this.m_upperBorderEdge.Location = new System.Drawing.Point(0, 108);
       this.m_upperBorderEdge.Name = "m_upperBorderEdge";
       this.m_upperBorderEdge.Size = new System.Drawing.Size(470, 1);
-      this.m_upperBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(26)))), ((int)(((byte)(15)))), ((int)(((byte)(8)))));
+      this.m_upperBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(26, 15, 8);
       this.m_upperBorderEdge.Text = "kryptonBorderEdge2";
       // 
       // m_lowerBorderEdge
@@ -218,7 +218,7 @@ namespace ValdeDor
       this.m_lowerBorderEdge.Location = new System.Drawing.Point(0, 109);
       this.m_lowerBorderEdge.Name = "m_lowerBorderEdge";
       this.m_lowerBorderEdge.Size = new System.Drawing.Size(470, 1);
-      this.m_lowerBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(72)))), ((int)(((byte)(43)))), ((int)(((byte)(26)))));
+      this.m_lowerBorderEdge.StateCommon.Color1 = System.Drawing.Color.FromArgb(72, 43, 26);
       this.m_lowerBorderEdge.Text = "kryptonBorderEdge1";
       // 
       // m_bottomPanel
@@ -228,8 +228,8 @@ namespace ValdeDor
       this.m_bottomPanel.Location = new System.Drawing.Point(0, 110);
       this.m_bottomPanel.Name = "m_bottomPanel";
       this.m_bottomPanel.Size = new System.Drawing.Size(470, 51);
-      this.m_bottomPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
-      this.m_bottomPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(((int)(((byte)(192)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+      this.m_bottomPanel.StateCommon.Color1 = System.Drawing.Color.FromArgb(255, 255, 192);
+      this.m_bottomPanel.StateCommon.Color2 = System.Drawing.Color.FromArgb(192, 255, 192);
       this.m_bottomPanel.StateCommon.ColorStyle = ComponentFactory.Krypton.Toolkit.PaletteColorStyle.LinearVertical;
       this.m_bottomPanel.StateCommon.Image = global::ValdeDor.Properties.Resources.Background;
       this.m_bottomPanel.StateCommon.ImageStyle = ComponentFactory.Krypton.Toolkit.PaletteImageStyle.CenterMiddle;
