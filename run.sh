@@ -32,8 +32,8 @@ layout() {
 # Puts the built binaries into the module's Bin of the game folder given.
 install_programs() {
   mkdir -p "$1/Modules/$module/Bin"
-  cp 002_ValdeDor/bin/Debug/net48/{ValdeDor.exe,ComponentFactory.Krypton.Toolkit.dll,ProgressODoom.dll} \
-     001_MbLauncher/bin/Debug/net48/MbLauncher.exe stubs/WSELoader/bin/Debug/net48/WSELoader.exe \
+  cp ValdeDor/bin/Debug/net48/{ValdeDor.exe,ComponentFactory.Krypton.Toolkit.dll,ProgressODoom.dll} \
+     MbLauncher/bin/Debug/net48/MbLauncher.exe stubs/WSELoader/bin/Debug/net48/WSELoader.exe \
      "$1/Modules/$module/Bin/"
 }
 
