@@ -56,7 +56,7 @@ namespace ValdeDor
 
         #region Properties
 
-        public bool HasComplete
+        public bool HasCompleted
         {
             get
             {

@@ -61,7 +61,7 @@ namespace ValdeDor
       // module.ini may have been updated, so the next check reads the version anew
       m_checker.Reset();
       // an update that found nothing outdated has updated nothing
-      return updater.HasComplete && (updater.Result.UpdatedFilesNumber > 0 || !updater.Result.IsSuccessful) ? updater.Result : null;
+      return updater.HasCompleted && (updater.Result.UpdatedFilesNumber > 0 || !updater.Result.IsSuccessful) ? updater.Result : null;
     }
 
     public void Exit ()

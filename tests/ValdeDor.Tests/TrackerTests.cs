@@ -25,7 +25,7 @@ namespace ValdeDor.Tests
             File.Move(game.ModuleFile("Bin/MbServerLauncher.exe.sch"), game.ModuleFile("Bin/MbServerLauncher.exe"));
             ModuleStateSilentUpdater upToDate = new ModuleStateSilentUpdater();
             upToDate.Start();
-            Assert.True(upToDate.HasComplete && upToDate.Result.IsSuccessful);
+            Assert.True(upToDate.HasCompleted && upToDate.Result.IsSuccessful);
             Assert.Equal(0, upToDate.Result.UpdatedFilesNumber);
 
             File.Delete(game.ModuleFile("new_troops.txt"));
