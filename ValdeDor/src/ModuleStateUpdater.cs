@@ -23,7 +23,7 @@ namespace ValdeDor
         {
             int totalCount = m_outdatedFiles.Count;
             int updatedCount = 0;
-            int schedFilesNum = 0;
+            int scheduledFilesNumber = 0;
             byte[] buffer = new byte[ ModuleIO.FileBufferSize ];
             foreach( FileStateDescription outdatedFile in m_outdatedFiles )
             {
@@ -80,7 +80,7 @@ namespace ValdeDor
                         {
                             if( ModuleIO.ScheduleFileMove( outputFilePath, outdatedFile.Path ) )
                             {
-                                schedFilesNum++;
+                                scheduledFilesNumber++;
                                 UpdaterApplication.Instance.Log.AddMessage( "The file has been scheduled for update." );
                             }
                             else
@@ -110,7 +110,7 @@ namespace ValdeDor
             if( Completed != null )
             {
                 bool success = updatedCount == totalCount;
-                Completed( this, new ModuleStateUpdaterResult( success, schedFilesNum ) );
+                Completed( this, new ModuleStateUpdaterResult( success, scheduledFilesNumber ) );
             }
         }
 
